@@ -22,7 +22,12 @@ namespace CalroVex.MercuryCommonHistoryService
         SendToDesignViewWOSI,
         ShowProcedureInfo,
         CustomizeColumns,
-        CopyProcedureToNewExperiment
+        CopyProcedureToNewExperiment,
+        OpenCurrentWindow,
+        OpenNewWindow,
+        SaveFile,
+        UpdateMetaData,
+        RemoveRecord
     }
 
     /// <summary>

@@ -17,4 +17,20 @@ namespace HistoryListen.Interop {
         [System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.InternalCall)]
         void Remove(uint workid);
     }
+    
+    /// <summary>
+    /// The listener component: new Listener() creates the coclass ListenerClass, which the
+    /// component registers under this project's class id.
+    /// </summary>
+    [System.Runtime.InteropServices.ComImport()]
+    [System.Runtime.InteropServices.GuidAttribute("9AA33032-8469-4AD6-85B5-471538C4592C")]
+    [System.Runtime.InteropServices.CoClass(typeof(ListenerClass))]
+    public interface Listener : IListener {
+    }
+    
+    [System.Runtime.InteropServices.ComImport()]
+    [System.Runtime.InteropServices.GuidAttribute("7EF6BDD0-FE94-4A6F-94EB-644F93FE2BDE")]
+    [System.Runtime.InteropServices.ClassInterface(System.Runtime.InteropServices.ClassInterfaceType.None)]
+    public class ListenerClass {
+    }
 }
