@@ -56,7 +56,8 @@ namespace CalroVex.MercuryCommonHistoryService.Tests
                 File.SetAttributes(path, File.GetAttributes(path) | FileAttributes.ReadOnly);
             }
 
-            AttributeAssistant.Update(this._root, FileAttributes.ReadOnly, AttributeAssistant.Action.CLEAR, false, null);
+            // The root has only one bit of the mask; that bit is still cleared.
+            AttributeAssistant.Update(this._root, FileAttributes.ReadOnly | FileAttributes.Hidden, AttributeAssistant.Action.CLEAR, false, null);
 
             Assert.False(this.IsReadOnly(this._root));
             Assert.True(this.IsReadOnly(this._nested));

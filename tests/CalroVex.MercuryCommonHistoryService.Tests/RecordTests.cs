@@ -53,17 +53,22 @@ namespace CalroVex.MercuryCommonHistoryService.Tests
 
             Assert.Equal(new DateTime(2016, 12, 31), record.Datetime);
             Assert.Equal("Probe A", record.Probe);
+            // Year first, day first with a four-digit year, and day-month-name-year.
+            foreach (string date in new[] { "2016/12/31", "31/12/2016", "31-Dec-16" })
+            {
+                Assert.Equal(new DateTime(2016, 12, 31), new Record(Row("", date)).Datetime);
+            }
         }
 
         [Fact]
-        public void RowWhoseDatesFailLeavesTheRestUnset()
+        public void RowWhoseDatesFailHasNoDateButKeepsTheRest()
         {
             Record record = new Record(Row("soon", "someday"));
 
             Assert.Null(record.Datetime);
-            Assert.Null(record.Probe);
-            Assert.Null(record.SamplePanNumberB);
-            Assert.Null(record.SamplePanNumberC);
+            Assert.Null(record.DatetimeString);
+            Assert.Equal("Probe A", record.Probe);
+            Assert.Equal(0, record.SamplePanNumberB);
             Assert.Equal("40 mm plate", record.RheologyGeometery);
         }
 

@@ -109,7 +109,7 @@ namespace CalroVex.MercuryCommonHistoryService
             FileAttributes attributes = File.GetAttributes(path);
 
             // Nothing to clear, so no write is attempted.
-            if (!IsSet(attributes, attribute))
+            if ((attributes & attribute) == 0)
             {
                 return;
             }

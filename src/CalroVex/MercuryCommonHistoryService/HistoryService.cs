@@ -225,9 +225,12 @@ namespace CalroVex.MercuryCommonHistoryService
                 return;
             }
 
-            foreach (Record r in lr)
+            lock (this._lock)
             {
-                this.Collection.Add(r);
+                foreach (Record r in lr)
+                {
+                    this.Collection.Add(r);
+                }
             }
         }
 
@@ -245,11 +248,14 @@ namespace CalroVex.MercuryCommonHistoryService
         public void Remove(uint workid)
         {
             Console.WriteLine(workid);
-            for (int i = this.Collection.Count - 1; i >= 0; --i)
+            lock (this._lock)
             {
-                if (this._collection[i].WorkId == workid)
+                for (int i = this.Collection.Count - 1; i >= 0; --i)
                 {
-                    this._collection.RemoveAt(i);
+                    if (this._collection[i].WorkId == workid)
+                    {
+                        this._collection.RemoveAt(i);
+                    }
                 }
             }
         }
@@ -394,7 +400,7 @@ namespace CalroVex.MercuryCommonHistoryService
 
         protected void TryRegMe()
         {
-            Process proc = new Process
+            using Process proc = new Process
             {
                 StartInfo =
                 {
@@ -587,11 +593,16 @@ namespace CalroVex.MercuryCommonHistoryService
         private void InitWorker()
         {
             // Clears before searching so calling Initialize again does not add duplicates.
-            this.Collection.Clear();
+            lock (this._lock)
+            {
+                this.Collection.Clear();
+            }
             try
             {
                 this.Search();
 
+                // A listener from an earlier Initialize is released before the new one starts.
+                this.EndListen(ref this._listener, ref this._cookie);
                 // Important details regarding validation (dates)
                 this.BeginListen(out this._listener, out this._cookie);
             }

@@ -60,10 +60,8 @@ namespace CalroVex.MercuryCommonHistoryService
 
             DateTime dt;
             this.Datetime = null;
-            // If neither ticks nor date parse, the constructor stops here and Probe and pan
-            // numbers B and C stay unset.
-            if (!this.GetDateTime(ls[18], ls[3], out dt)) return;
-            this.Datetime = dt;
+            // If neither ticks nor date parse, Datetime stays null.
+            if (this.GetDateTime(ls[18], ls[3], out dt)) this.Datetime = dt;
 
             this.Probe = ls[19];
 
@@ -135,9 +133,9 @@ namespace CalroVex.MercuryCommonHistoryService
                 "MM/dd/yyyy",
                 "yy/MM/dd",
                 "yyy-MM-dd",
-                "dd-MMM-YY",
-                "yyyy/mm/dd",
-                "dd/MM/YYYY",
+                "dd-MMM-yy",
+                "yyyy/MM/dd",
+                "dd/MM/yyyy",
                 "dd/MM/yy",
                 "d/M/yy",
                 "d.M.yy",
@@ -147,7 +145,7 @@ namespace CalroVex.MercuryCommonHistoryService
                 "MMMM d, yyyy",
                 "dddd, d MMMM, yyyy",
                 "d MMMM, yyyy",
-                "dd MMMM YYYY",
+                "dd MMMM yyyy",
                 "d MMMM yyyy",
                 "dddd, d MMMM yyyy",
                 "dddd, dd MMMM yyyy",
@@ -180,9 +178,8 @@ namespace CalroVex.MercuryCommonHistoryService
         public DateTime? Datetime { get; set; }
         public string DatetimeString
         {
-            // Throws when Datetime is null, which is the case for records whose date failed to
-            // parse.
-            get { return this.Datetime.Value.Date.ToString("d"); }
+            // Null for records whose date failed to parse.
+            get { return this.Datetime?.Date.ToString("d"); }
         }
         public string InstrumentType { get; set; }
         public string ProjectName { get; set; }

@@ -87,9 +87,8 @@ namespace CalroVex.MercuryCommonHistoryService
                                         if (!reader.IsDBNull(i))
                                         {
                                             object val = reader.GetValue(i);
-                                            // Int32 values are turned into invariant text; every
-                                            // other type is cast to string and so must already be
-                                            // one.
+                                            // Int32 values are turned into invariant text, as is
+                                            // every other type that is not already a string.
                                             if (val.GetType().Name == "Int32")
                                             {
                                                 int intVal = (int)val;
@@ -97,7 +96,7 @@ namespace CalroVex.MercuryCommonHistoryService
                                             }
                                             else
                                             {
-                                                fields.Add((string)val);
+                                                fields.Add(Convert.ToString(val, CultureInfo.InvariantCulture));
                                             }
                                         }
                                         else
