@@ -712,7 +712,7 @@ namespace CalroVex.MercuryCommonHistoryService
         {
             IConnectionPoint point;
 
-            Guid eventsId = new Guid("FB1ED24B-67A2-4EC0-B8EB-6E3B5D4CF4ED");
+            Guid eventsId = typeof(HistoryListen.Interop._IListenerEvents).GUID;
 
             // Casts the _listener field rather than the argument, so in BeginListen the field must
             // already be set or this fails.
