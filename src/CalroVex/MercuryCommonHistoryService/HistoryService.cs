@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Diagnostics;
 using System.IO;
-using System.Linq;
 using System.Runtime.InteropServices;
 using System.Runtime.InteropServices.ComTypes;
 using System.Security.Principal;
@@ -292,9 +291,7 @@ namespace CalroVex.MercuryCommonHistoryService
                 // on TRIOS's code while still reporting errors to the users.
                 if (Debugger.IsAttached) return;
 
-                const ushort code = 2048;
-                string text = thermalString.HistoryStartFailed;
-                this.NotificationService.LogErrorMessage(code, text, false, ex);
+                this.NotificationService.LogErrorMessage(2048, thermalString.HistoryStartFailed, false, ex);
             }
         }
 
@@ -482,7 +479,7 @@ namespace CalroVex.MercuryCommonHistoryService
         public MercuryInstrumentTypes? FromInstrumentTypeName(string name)
         {
             MercuryInstrumentTypes? type = null;
-            foreach (MercuryInstrumentTypes x in Enum.GetValues(typeof(MercuryInstrumentTypes)).Cast<MercuryInstrumentTypes>())
+            foreach (MercuryInstrumentTypes x in Enum.GetValues(typeof(MercuryInstrumentTypes)))
             {
                 if (this.InstrumentTypeNames(x).Contains(name))
                 {

@@ -89,9 +89,8 @@ namespace CalroVex.MercuryCommonHistoryService
                                             object val = reader.GetValue(i);
                                             // Int32 values are turned into invariant text, as is
                                             // every other type that is not already a string.
-                                            if (val.GetType().Name == "Int32")
+                                            if (val is int intVal)
                                             {
-                                                int intVal = (int)val;
                                                 fields.Add(intVal.ToString(CultureInfo.InvariantCulture));
                                             }
                                             else
