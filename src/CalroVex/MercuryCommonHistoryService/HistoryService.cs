@@ -536,50 +536,50 @@ namespace CalroVex.MercuryCommonHistoryService
             // Only lowering since "contains" will imply a match
             if (string.IsNullOrEmpty(s)) return false;
             // Lowers both sides so the compare ignores case.
-            string pair = s.ToLower();
+            string lowered = s.ToLower();
 
-            if (pair == type.ToString().ToLower())
+            if (lowered == type.ToString().ToLower())
             {
                 return true;
             }
 
             // Handles legacy conditions - file history may have legacy names
-            if (type == CRIS.InstrumentType.Discovery_Hr_1 && pair == "Discovery HR-1".ToLower())
+            if (type == CRIS.InstrumentType.Discovery_Hr_1 && lowered == "Discovery HR-1".ToLower())
             {
                 return true;
             }
             if (type == CRIS.InstrumentType.Discovery_Hr_2 &&
-                (pair == "Discovery HR-1".ToLower() ||
-                    pair == "Discovery HR-2".ToLower()))
+                (lowered == "Discovery HR-1".ToLower() ||
+                    lowered == "Discovery HR-2".ToLower()))
             {
                 return true;
             }
             if (type == CRIS.InstrumentType.Discovery_Hr_3 &&
-                (pair == "Discovery HR-1".ToLower() ||
-                    pair == "Discovery HR-2".ToLower() ||
-                    pair == "Discovery HR-3".ToLower()))
+                (lowered == "Discovery HR-1".ToLower() ||
+                    lowered == "Discovery HR-2".ToLower() ||
+                    lowered == "Discovery HR-3".ToLower()))
             {
                 return true;
             }
-            if (type == CRIS.InstrumentType.Trios_Hr_10 && pair == "Discovery HR10".ToLower())
+            if (type == CRIS.InstrumentType.Trios_Hr_10 && lowered == "Discovery HR10".ToLower())
             {
                 return true;
             }
             if (type == CRIS.InstrumentType.Trios_Hr_20 &&
-                (pair == "Discovery HR10".ToLower() ||
-                    pair == "Discovery HR20".ToLower()))
+                (lowered == "Discovery HR10".ToLower() ||
+                    lowered == "Discovery HR20".ToLower()))
             {
                 return true;
             }
             if (type == CRIS.InstrumentType.Trios_Hr_30 &&
-                (pair == "Discovery HR10".ToLower() ||
-                    pair == "Discovery HR20".ToLower() ||
-                    pair == "Discovery HR30".ToLower()))
+                (lowered == "Discovery HR10".ToLower() ||
+                    lowered == "Discovery HR20".ToLower() ||
+                    lowered == "Discovery HR30".ToLower()))
             {
                 return true;
             }
             // Any name that contains "dma" counts as a DMA ARG2 match.
-            if (type == CRIS.InstrumentType.Dma_Arg2 && pair.Contains("dma"))
+            if (type == CRIS.InstrumentType.Dma_Arg2 && lowered.Contains("dma"))
             {
                 return true;
             }

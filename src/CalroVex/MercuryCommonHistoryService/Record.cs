@@ -125,7 +125,7 @@ namespace CalroVex.MercuryCommonHistoryService
 
         private bool FromDateString(string s, out DateTime dt)
         {
-            string[] f = new string[]
+            string[] formats = new string[]
             {
                 "M/d/yyyy",
                 "M/d/yy",
@@ -153,7 +153,7 @@ namespace CalroVex.MercuryCommonHistoryService
             };
             // Every listed format is tried with the invariant culture; only an exact match
             // succeeds.
-            return DateTime.TryParseExact(s, f, CultureInfo.InvariantCulture, DateTimeStyles.None, out dt);
+            return DateTime.TryParseExact(s, formats, CultureInfo.InvariantCulture, DateTimeStyles.None, out dt);
         }
 
         private bool GetDateTime(string ticksString, string dateString, out DateTime dt)
